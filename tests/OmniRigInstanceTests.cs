@@ -90,26 +90,26 @@ namespace CAT4Web.Tests
             Assert.Equal(Mode == RigParamX.PM_UNKNOWN, Instance.Mode == null);
         }
 
+        // Sets PTT, RIT and XIT through the instance's setters and checks what the radio reports.
+        private static void SetAndRead(OmniRigInstance Instance, bool? Value, bool Expected)
+        {
+            Instance.PTT = Value;
+            Instance.RIT = Value;
+            Instance.XIT = Value;
+            Assert.Equal(Expected, Instance.PTT);
+            Assert.Equal(Expected, Instance.RIT);
+            Assert.Equal(Expected, Instance.XIT);
+        }
+
         [Fact]
         public void PttRitAndXitReadOnOffOrUnknown()
         {
             OmniRigX Engine = new OmniRigX();
             OmniRigInstance Instance = Connect(Engine);
 
-            Instance.PTT = true;
-            Instance.RIT = true;
-            Instance.XIT = true;
-            Assert.True(Instance.PTT);
-            Assert.True(Instance.RIT);
-            Assert.True(Instance.XIT);
-
+            SetAndRead(Instance, true, true);
             // Null switches each off.
-            Instance.PTT = null;
-            Instance.RIT = null;
-            Instance.XIT = null;
-            Assert.False(Instance.PTT);
-            Assert.False(Instance.RIT);
-            Assert.False(Instance.XIT);
+            SetAndRead(Instance, null, false);
 
             Engine.Rig1.Tx = RigParamX.PM_UNKNOWN;
             Engine.Rig1.Rit = RigParamX.PM_UNKNOWN;
