@@ -55,7 +55,7 @@ namespace OmniRig
 
         private OmniRigX _Engine;
         private int _RigNumber;
-        private int mStatus = 4;
+        private int mStatus = 4; // on-line
         private RigParamX mVfo = RigParamX.PM_VFOA;
         private int mFreqA = 14074000;
         private int mFreqB = 7074000;
