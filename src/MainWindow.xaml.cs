@@ -127,7 +127,7 @@ namespace CAT4Web
             foreach (string PropertyName in PropertyNames) OnPropertyChanged(PropertyName);
         }
 
-        private void btnOminiRigSettings_Click(object sender, RoutedEventArgs e)
+        private void btnOmniRigSettings_Click(object sender, RoutedEventArgs e)
         {
             try
             {
