@@ -100,7 +100,7 @@ namespace CAT4Web
             this.DataContext = this;
         }
 
-        public void PropertyChangedEventHandler(Object sender, PropertyChangedEventArgs e)
+        public void RigInstance_PropertyChanged(Object sender, PropertyChangedEventArgs e)
         {
             // Appends the rig number to the rig's property name, so "Mode" from rig 2 refreshes
             // Mode2. The sender must be an OmniRigInstance, otherwise this throws.
@@ -118,8 +118,8 @@ namespace CAT4Web
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Subscribing waits until the window is loaded, when its bindings exist.
-            App.OmniRigClient.Rig1Instance.PropertyChanged += new PropertyChangedEventHandler(PropertyChangedEventHandler);
-            App.OmniRigClient.Rig2Instance.PropertyChanged += new PropertyChangedEventHandler(PropertyChangedEventHandler);
+            App.OmniRigClient.Rig1Instance.PropertyChanged += new PropertyChangedEventHandler(RigInstance_PropertyChanged);
+            App.OmniRigClient.Rig2Instance.PropertyChanged += new PropertyChangedEventHandler(RigInstance_PropertyChanged);
 
             // Raising every name once fills in values that changed before the handlers were
             // attached.
