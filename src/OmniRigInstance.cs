@@ -327,7 +327,7 @@ namespace CAT4Web
             _RxFrequency = (_Rig.GetRxFrequency() > 0) ? (int?)_Rig.GetRxFrequency() : null;
             _TxFrequency = (_Rig.GetTxFrequency() > 0) ? (int?)_Rig.GetTxFrequency() : null;
 
-            _FrequencyOffset = (int)_Rig.RitOffset;
+            _FrequencyOffset = _Rig.RitOffset;
 
             // Any value other than on or off leaves RIT unknown (null) instead of false.
             if ((_Rig.Rit == OmniRig.RigParamX.PM_RITON) || (_Rig.Rit == OmniRig.RigParamX.PM_RITOFF))
